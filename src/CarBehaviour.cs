@@ -272,7 +272,7 @@ public class CarBehaviour : BaseGameObjectBehaviuor
             if( GameManager.GetState().CurrentGameMode == GameMode.PlayMode
                 || GameManager.GetState().CurrentGameMode == GameMode.PlayWhileEditingMode )
             {
-                if ( GameManager.GetState().CurrentGameMenu == GameState.GameMenu.None)
+                if ( GameManager.GetState().CurrentGameMenu == GameMenu.Root)
                 {
                     TargetBehaviour.CheckTargetsCompletion();
                 }

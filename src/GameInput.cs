@@ -112,7 +112,7 @@ public class GameInput : MonoBehaviour
             return;
         }
         // Outside the editor only the throttle can be dragged, and it ignores the lock flag.
-        if ((GameManager.GetState().CurrentGameMode == GameMode.EditorMode || dragingThrottle()) && Input.GetMouseButton(0) && _draggingObject != null && (!_draggingObject.IsLocked() || dragingThrottle()))
+        if ((GameManager.GetState().CurrentGameMode == GameMode.EditorMode || dragingThrottle()) && Input.GetMouseButton(0) && _draggingObject != null && (!_draggingObject.IsLocked || dragingThrottle()))
         {
             _draggingObject.Drag();
             // The highlight stays just under ground level (y = -0.025) below the dragged object.

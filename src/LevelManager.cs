@@ -239,8 +239,8 @@ public class LevelManager : MonoBehaviour
 				{
 					railSegments[i].HideArrows();
 				}
-				List<LevelIntruction>[] intructions = LevelIntruction.CreateLevelInstrucionsForIntro();
-				for (int i = 0; i < intructions.Length; i++)
+				List<List<LevelIntruction>> intructions = LevelIntruction.CreateLevelInstrucionsForIntro();
+				for (int i = 0; i < intructions.Count; i++)
 				{
 					GameManager.GetInstance().gameObject.AddComponent<LevelInstructionsExecutor>().ExecuteInstructions(intructions[i], true);
 				}

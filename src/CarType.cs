@@ -1,0 +1,14 @@
+public enum CarType
+{
+    Unknown,
+    Loco,
+    Loco2,
+    Wood,
+    Hopper,
+    Tank,
+    Open,
+    Fridge,
+    Half,
+    Platform,
+    Pass
+}

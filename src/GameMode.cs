@@ -1,0 +1,9 @@
+public enum GameMode
+{
+    Intro,
+    SelectGameTypeMode,
+    LevelSelector,
+    PlayMode,
+    PlayWhileEditingMode,
+    EditorMode
+}

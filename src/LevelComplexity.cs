@@ -1,0 +1,7 @@
+public enum LevelComplexity
+{
+    Easy,
+    Medium,
+    Hard,
+    VeryHard
+}

@@ -1,0 +1,7 @@
+public enum LevelIntructionType
+{
+    AddDistance,
+    SwitchSegment,
+    ConnectCar,
+    Wait
+}

@@ -1,0 +1,8 @@
+public enum RailSegmenType
+{
+    Straight,
+    Curved,
+    InnerSwitch,
+    OuterSwitch,
+    ThreeSwitches
+}
