@@ -38,7 +38,7 @@ public class Host
 
         // The lever stands beside the board at the bottom right of the play view.
         var throttleBase = new GameObject("throttleBase");
-        throttleBase.transform.position = new Vector3(14, 0, -10);
+        throttleBase.transform.position = new Vector3(22, 0, -13);
         var throttle = new GameObject("throttle");
         throttle.transform.SetParent(throttleBase.transform, false);
         throttle.AddComponent<ThrottleBehaviour>();

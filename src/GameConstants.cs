@@ -8,8 +8,8 @@ public class GameConstants
     // The editor's cells on screen, in herringbone coordinates (x column, z row). New tiles go to the
     // first free cell from column gridTopLeft.x + 1 to gridBottomRight.x and from row gridTopLeft.z + 1
     // down to gridBottomRight.z.
-    public static Vector3 gridTopLeft = new Vector3(-6, 0, 4);
-    public static Vector3 gridBottomRight = new Vector3(6, 0, -4);
+    public static Vector3 gridTopLeft = new Vector3(-11, 0, 7);
+    public static Vector3 gridBottomRight = new Vector3(10, 0, -5);
 
     // Levels on a level selector page.
     public const int TOTAL_LEVEL_COUNT = 28;

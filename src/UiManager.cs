@@ -209,11 +209,11 @@ public class UiManager : MonoBehaviour
         ShowButton(EditorEnvironment, "UIEditorButtonTopLeft", "ENV", GetEditorButtonPosition(0, 4), Gravity.TopLeft, () => OnEditorMenuClick(GameMenu.Buildings));
 
         var editorObject = GameManager.GetState().CurrentEditorObject;
-        // The selection tools appear only while an object is selected and the Segments menu is
-        // open.
+        // The selection tools appear only while an object is selected and no submenu is open, in
+        // the cells beside SG that the segments submenu uses when it is open.
         if (editorObject != null)
         {
-            if (GameManager.GetState().CurrentGameMenu == GameMenu.Segments)
+            if (GameManager.GetState().CurrentGameMenu == GameMenu.Root)
             {
                 ShowButton(EditorRotateCw, "UIEditorButtonTopLeft", "->", GetEditorButtonPosition(1, 0), Gravity.TopLeft, OnEditorRotateCw);
                 ShowButton(EditorRotateCCw, "UIEditorButtonTopLeft", "<-", GetEditorButtonPosition(2, 0), Gravity.TopLeft, OnEditorRotateCCW);
