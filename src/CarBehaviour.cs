@@ -142,6 +142,8 @@ public class CarBehaviour : BaseGameObjectBehaviuor
         _isAudiFadeOut = true;
         _isStopSoundPlayed = false;
         setSpeed(0f);
+        // The lever springs back, so a lever still held doesn't start the train again.
+        GameManager.GetThrottle().Neutral();
     }
 
     public void Blink()

@@ -618,14 +618,15 @@ public class GameGUI : MonoBehaviour {
 			isRecordSent = true;
 			string leaderboardId = GameUtility.getLeaderboardId(GameManager.GetState().currentGameType, GameManager.GetState().currentLevel.levelComplexity);
 			if (leaderboardId != null) {
-				// The score is sent only from the callback after a fresh authentication. If the
-				// user is already authenticated, nothing is sent from here.
+				// A user not signed in yet is signed in first, and the score is sent once that succeeds.
 				if (!UnityEngine.Social.localUser.authenticated) {
 					UnityEngine.Social.localUser.Authenticate ((bool success) => {
 						if (success) {
 							sendRecord(leaderboardId);
 						}
 					});
+				} else {
+					sendRecord(leaderboardId);
 				}
 			}
 		}
@@ -764,6 +765,11 @@ public class GameGUI : MonoBehaviour {
 		if (GUI.Button(new Rect (Screen.width - Screen.width / 8 - Screen.width / 17, Screen.height / 2 - Screen.width / 5 - Screen.width / 30, Screen.width / 12, Screen.width / 12), "", closeButtonStyle))
 		{
 			GameManager.GetState().CurrentGameMenu = GameMenu.Root;
+			// The Inglenook tutorial is shown until the player has closed it once.
+			if (GameManager.GetState().currentLevel.id == Level.INGLENOOKSIDINGS_ID) {
+				PlayerPrefs.SetInt("INGLENOOKS_TUTORIAL_SHOWED", 1);
+				PlayerPrefs.Save();
+			}
 		}
 
 		// The pictures fill the space between the description and the bottom of the box, less a

@@ -31,11 +31,10 @@ public class GameManager : MonoBehaviour
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
         SetGameMode(GameMode.Intro);
 
-        // Sound off is applied by pausing the listener at startup. SetSoundEnabled changes volume
-        // instead.
+        // Sound off is applied at startup the way SetSoundEnabled applies it, through the volume.
         if (!GetState().IsSoundEnabled())
         {
-            AudioListener.pause = true;
+            AudioListener.volume = 0;
         }
         setupCameraPosition();       
     }

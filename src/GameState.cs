@@ -33,7 +33,6 @@ public class GameState : MonoBehaviour
         _isSoundEnabled = value;
         PlayerPrefs.SetInt("SOUND_ENABLED", value ? 1 : 0);
         PlayerPrefs.Save();
-        // Only volume is changed here. A pause set at startup is not undone.
         AudioListener.volume = value ? 1 : 0;
     }
 

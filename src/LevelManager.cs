@@ -170,9 +170,7 @@ public class LevelManager : MonoBehaviour
 		levelWriter.WriteEndElement();
 		levelWriter.Close();
 
-		// After saving, the current level is reset to a fresh Level holding only the name, so its
-		// star thresholds and id fall back to their defaults.
-		GameManager.GetState().currentLevel = new Level();
+		// After saving, the current level goes under the name it was saved as.
 		GameManager.GetState().currentLevel.name = levelName;
 	}	
 
