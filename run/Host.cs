@@ -298,7 +298,7 @@ public class Host
         }
         foreach (var coupling in UnityEngine.Object.FindObjectsOfType<CarConnection>().Reverse())
         {
-            text.AppendFormat("  coupling {0}-{1} {2}\n", coupling.firstCar.GetId(), coupling.secondCar.GetId(), coupling.IsConnected() ? "coupled" : "loose");
+            text.AppendFormat("  coupling {0} {1}-{2} {3}\n", coupling.GetId(), coupling.firstCar.GetId(), coupling.secondCar.GetId(), coupling.IsConnected() ? "coupled" : "loose");
         }
         foreach (var scenery in UnityEngine.Object.FindObjectsOfType<StaticGameObjectBahaviour>().Reverse())
         {
