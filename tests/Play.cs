@@ -36,6 +36,28 @@ public class Play : IDisposable
         return Capture(() => Array.ForEach(lines, Host.Execute));
     }
 
+    /// <summary>
+    /// From the intro, opens campaign level N through the menus and closes its tutorial.
+    /// </summary>
+    public string Open(int level)
+    {
+        string output = Run("press Play", "press Play", "press " + level);
+        if (GameManager.GetState().CurrentGameMenu == GameMenu.TutorialDialog)
+        {
+            output += Run("press closeButtonStyle");
+        }
+        return output;
+    }
+
+    /// <summary>
+    /// Pushes the lever fully up (forward) or down, holds it for the frames, then lets go.
+    /// </summary>
+    public string Drive(bool forward, int frames)
+    {
+        string move = forward ? "move 0 60" : "move 0 -60";
+        return Run("hold throttle", "frames 1", move, move, "frames " + frames, "release");
+    }
+
     static string Capture(Action action)
     {
         var previous = Console.Out;
