@@ -151,8 +151,18 @@ public class Host
         {
             return;
         }
-        string argument = words.Length > 1 ? words[1] : null;
-        int count = words.Length > 2 ? int.Parse(words[2]) : 1;
+        // A name or text may have spaces; a number after it counts which one is meant.
+        int count = 1;
+        int last = words.Length;
+        if (words.Length > 2 && int.TryParse(words[words.Length - 1], out count))
+        {
+            last--;
+        }
+        else
+        {
+            count = 1;
+        }
+        string argument = words.Length > 1 ? string.Join(" ", words, 1, last - 1) : null;
         Vector2? point;
         switch (words[0])
         {
@@ -232,8 +242,9 @@ public class Host
     /// </summary>
     static Vector2? ObjectPoint(string name)
     {
+        // Newest first: a level's own objects before the scene's, whose lazily given ids may repeat theirs.
         int id;
-        var target = Player.Objects().FirstOrDefault(gameObject => int.TryParse(name, out id)
+        var target = Player.Objects().Reverse().FirstOrDefault(gameObject => int.TryParse(name, out id)
             ? gameObject.GetComponent<BaseGameObjectBehaviuor>() != null && gameObject.GetComponent<BaseGameObjectBehaviuor>().GetId() == id
             : gameObject.name == name);
         if (target == null)

@@ -173,7 +173,7 @@ public class JobTests
     {
         using (var play = new Play(debug: true))
         {
-            play.Run("press Play", "press Play 2", "press closeButtonStyle", "hold throttle", "frames 1", "move 0 30", "frames 30", "release");
+            play.Run("press leadersButtonStyle", "press Play", "press Play 2", "press closeButtonStyle", "hold throttle", "frames 1", "move 0 30", "frames 30", "release");
             GameManager.GetInstance().CompleteCurrentLevel();
             string output = play.Run("frames 1");
             Assert.Contains("Social: score", output);
@@ -349,6 +349,7 @@ public class JobTests
                 Environment.SetEnvironmentVariable("LANG", "ru_RU.UTF-8");
                 play.Run("frames 1");
                 Assert.True(Drawn("Button", "Играть"));
+                Assert.Equal("Inglenook Sidings", Strings.Get(Strings.InglenookSidings));
                 Environment.SetEnvironmentVariable("LANG", "de_DE.UTF-8");
                 play.Run("frames 1");
                 Assert.True(Drawn("Button", "Play"));

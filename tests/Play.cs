@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -56,6 +57,23 @@ public class Play : IDisposable
     {
         string move = forward ? "move 0 60" : "move 0 -60";
         return Run("hold throttle", "frames 1", move, move, "frames " + frames, "release");
+    }
+
+    /// <summary>
+    /// A command line, or "uncouple A B": a tap on the coupling between those two cars, whose own id
+    /// is only made while the game runs.
+    /// </summary>
+    public string Step(string line)
+    {
+        var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 3 && words[0] == "uncouple")
+        {
+            var cars = new[] { int.Parse(words[1]), int.Parse(words[2]) };
+            var coupling = UnityEngine.Object.FindObjectsOfType<CarConnection>()
+                .First(candidate => cars.Contains(candidate.firstCar.GetId()) && cars.Contains(candidate.secondCar.GetId()));
+            line = "tap " + coupling.GetId();
+        }
+        return Run(line);
     }
 
     static string Capture(Action action)
