@@ -260,12 +260,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 localPosition
-        {
-            get { return _localPosition; }
-            set { _localPosition = value; }
-        }
-
         public Quaternion localRotation
         {
             get { return _localRotation; }

@@ -72,7 +72,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Transform transform;
-        public float distance;
     }
 
     public static class Physics
@@ -90,7 +89,6 @@ namespace UnityEngine
                 return false;
             }
             hitInfo.transform = hits[0].box.transform;
-            hitInfo.distance = hits[0].distance;
             return true;
         }
 
