@@ -286,6 +286,10 @@ public class JobTests
             play.Run("press ED");
             Assert.Equal(GameMode.EditorMode, State.CurrentGameMode);
             Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<RailSegmentBehaviour>().Length);
+            play.Restart();
+            play.Run("press le", "press LD", "press board");
+            Assert.Equal("board", State.currentLevel.name);
+            Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<RailSegmentBehaviour>().Length);
         }
     }
 

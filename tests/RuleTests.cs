@@ -200,6 +200,7 @@ public class RuleTests
             Assert.True(coupling.IsConnected());
             Assert.Equal(coupling, loco.frontConnection);
             Assert.Equal(coupling, wagon.frontConnection);
+            Assert.True(coupling.connectAudio.isPlaying);
             Assert.Equal(6.25f, wagon.transform.position.x, 2);
             play.Drive(false, 20);
             Assert.Equal(loco.transform.position.x + 1.5f, wagon.transform.position.x, 2);
@@ -231,6 +232,38 @@ public class RuleTests
             var start = first.transform.position;
             play.Drive(true, 10);
             Assert.Equal(start, first.transform.position);
+        }
+    }
+
+    [Fact]
+    public void ATileDraggedOrTurnedInTheEditorTakesItsRailsAlong()
+    {
+        using (var play = new Play(debug: true))
+        {
+            play.Run("press le", "press SG", "press editor_segments_curved", "press SG", "press SR");
+            var tiles = UnityEngine.Object.FindObjectsOfType<RailSegmentBehaviour>();
+            var tile = tiles[1];
+            var rail = tile.GetActiveRail();
+            var start = tile.transform.position;
+            var offset = rail.point2 - start;
+            play.Run("hold " + tile.GetId(), "move 150 -100", "release");
+            var cell = tile.transform.position;
+            Assert.NotEqual(start, cell);
+            Assert.Equal(cell, GridFramework.Extensions.Nearest.HexGridNearestExtensions.NearestFace(GameManager.GetInstance().gameGrid, cell));
+            Assert.Equal(offset, rail.point2 - cell);
+            var turned = GameUtility.RotatePoint(cell, rail.point2, -Mathf.PI / 3);
+            play.Run("press ->");
+            Assert.Equal(turned.x, rail.point2.x, 4);
+            Assert.Equal(turned.z, rail.point2.z, 4);
+
+            // A new tile takes the cell that the first one left; the same drag is refused by the tile now there.
+            play.Run("press SG", "press SR");
+            var next = UnityEngine.Object.FindObjectsOfType<RailSegmentBehaviour>()[0];
+            Assert.Equal(start, next.transform.position);
+            play.Run("hold " + next.GetId(), "move 150 -100");
+            Assert.NotEqual(start, next.transform.position);
+            play.Run("release");
+            Assert.Equal(start, next.transform.position);
         }
     }
 
