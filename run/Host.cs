@@ -217,19 +217,24 @@ public class Host
     }
 
     /// <summary>
-    /// The centre of the count-th control of the last frame, or active canvas button, whose text,
-    /// style or object name is the name, in pixels from the bottom left.
+    /// A point of the count-th control of the last frame, or active canvas button, whose text, style or
+    /// object name is the name, in pixels from the bottom left: its centre, or where no other control
+    /// lies over it, as a player clicks.
     /// </summary>
     static Vector2? ControlPoint(string name, int count)
     {
-        var points = GUI.lastDrawn
-            .Where(control => (control.kind == "Button" || control.kind == "TextField") && (control.text == name || control.style == name))
-            .Select(control => new Vector2(control.rect.center.x, Screen.height - control.rect.center.y))
-            .Concat(CanvasButtons()
-                .Where(button => button.name == name || button.GetComponentInChildren<UnityEngine.UI.Text>().text == name)
-                .Select(button => button.GetComponent<RectTransform>().ScreenRect().center))
+        var controls = GUI.lastDrawn
+            .Where(control => control.kind == "Button" || control.kind == "TextField")
+            .Select(control => new { matches = control.text == name || control.style == name, rect = new Rect(control.rect.x, Screen.height - control.rect.yMax, control.rect.width, control.rect.height) })
+            .Concat(CanvasButtons().Select(button => new { matches = button.name == name || button.GetComponentInChildren<UnityEngine.UI.Text>().text == name, rect = button.GetComponent<RectTransform>().ScreenRect() }))
             .ToList();
-        return points.Count >= count ? points[count - 1] : (Vector2?)null;
+        var target = controls.Where(control => control.matches).Skip(count - 1).FirstOrDefault();
+        if (target == null)
+        {
+            return null;
+        }
+        var points = new[] { 0.5f, 0.3f, 0.7f, 0.1f, 0.9f }.SelectMany(u => new[] { 0.5f, 0.3f, 0.7f, 0.1f, 0.9f }.Select(v => new Vector2(target.rect.x + u * target.rect.width, target.rect.y + v * target.rect.height)));
+        return points.FirstOrDefault(point => controls.All(control => control == target || !control.rect.Contains(point)), target.rect.center);
     }
 
     static IEnumerable<UnityEngine.UI.Button> CanvasButtons()

@@ -271,26 +271,47 @@ public class JobTests
             play.Run("press le");
             Assert.Equal(GameMode.EditorMode, State.CurrentGameMode);
             Assert.True(GameManager.GetInstance().gameGrid.GetComponent<GridFramework.Renderers.GridRenderer>().enabled);
+            int toolbar = CanvasButtons();
+            foreach (var menu in new[] { "SG 5", "CR 10", "TR 10", "FL 17", "ENV 22" })
+            {
+                play.Run("press " + menu.Split(' ')[0]);
+                Assert.Equal(toolbar + int.Parse(menu.Split(' ')[1]), CanvasButtons());
+                play.Run("press " + menu.Split(' ')[0]);
+            }
             play.Run("press SG", "press SR", "press SG", "press SR", "press CR", "press CL");
             var tiles = UnityEngine.Object.FindObjectsOfType<RailSegmentBehaviour>();
             Assert.Equal(2, tiles.Length);
             Assert.NotEqual(tiles[0].transform.position, tiles[1].transform.position);
             var loco = UnityEngine.Object.FindObjectOfType<ConcreteCarBehaviour>();
-            Assert.NotNull(loco.GetFrontPoint());
+            Assert.Equal(tiles[0], loco.GetCenterPoint().segment);
+            int locoId = loco.GetId();
 
-            play.Run("press ST", "type 7", "type 3 2", "press OK", "press SV", "type board", "press OK");
+            // The star fields keep only numbers.
+            play.Run("press ST", "type 7", "type x 2", "frames 1");
+            Assert.Equal("50", GUI.lastDrawn.Where(control => control.kind == "TextField").Last().text);
+            play.Run("type 3 2", "press OK", "press SV", "type board", "press OK");
             Assert.True(File.Exists(Path.Combine(play.DataDir, "userLevels", "board")));
             play.Run("press PL");
             Assert.Equal(GameMode.PlayWhileEditingMode, State.CurrentGameMode);
             Assert.Equal(7, State.currentLevel.twoStarsSteps);
-            play.Run("press ED");
+            play.Run("tap " + locoId);
+            play.Drive(true, 60);
+            Assert.Equal(GameMenu.LevelCompletedDialog, State.CurrentGameMenu);
+            play.Run("press OK");
             Assert.Equal(GameMode.EditorMode, State.CurrentGameMode);
             Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<RailSegmentBehaviour>().Length);
             play.Restart();
             play.Run("press le", "press LD", "press board");
             Assert.Equal("board", State.currentLevel.name);
             Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<RailSegmentBehaviour>().Length);
+            play.Run("press backButtonStyle");
+            Assert.Equal(GameMode.Intro, State.CurrentGameMode);
         }
+    }
+
+    static int CanvasButtons()
+    {
+        return UnityEngine.EventSystems.EventSystem.Elements().Count();
     }
 
     [Fact]

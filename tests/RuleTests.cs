@@ -255,6 +255,9 @@ public class RuleTests
             play.Run("press ->");
             Assert.Equal(turned.x, rail.point2.x, 4);
             Assert.Equal(turned.z, rail.point2.z, 4);
+            play.Run("press LCK", "hold " + tile.GetId(), "move 150 -100", "release");
+            Assert.Equal(cell, tile.transform.position);
+            Assert.True(tile.IsLocked);
 
             // A new tile takes the cell that the first one left; the same drag is refused by the tile now there.
             play.Run("press SG", "press SR");
@@ -264,6 +267,9 @@ public class RuleTests
             Assert.NotEqual(start, next.transform.position);
             play.Run("release");
             Assert.Equal(start, next.transform.position);
+            play.Run("press DEL", "frames 1");
+            Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<RailSegmentBehaviour>().Length);
+            Assert.True(next == null);
         }
     }
 
