@@ -31,10 +31,15 @@ public class LevelTests
     {
         var failed = Enumerable.Range(1, GameConstants.TOTAL_LEVEL_COUNT).Where(level =>
         {
+            string solution = Path.Combine(AppContext.BaseDirectory, "solutions", "level" + level + ".txt");
             using (var play = new Play(debug: true))
             {
                 play.Open(level);
-                string output = string.Concat(File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "solutions", "level" + level + ".txt")).Select(play.Step));
+                if (!File.Exists(solution))
+                {
+                    return true;
+                }
+                string output = string.Concat(File.ReadAllLines(solution).Select(play.Step));
                 var state = GameManager.GetState();
                 return output.Contains("Exception") || state.CurrentGameMenu != GameMenu.LevelCompletedDialog || state.currentLevel.GetStarsCount(state.completedSteps) != 3;
             }
