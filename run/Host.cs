@@ -152,9 +152,9 @@ public class Host
             return;
         }
         // A name or text may have spaces; a number after it counts which one is meant.
-        int count = 1;
+        int count;
         int last = words.Length;
-        if (words.Length > 2 && int.TryParse(words[words.Length - 1], out count))
+        if (words.Length > 2 && int.TryParse(words[last - 1], out count))
         {
             last--;
         }
