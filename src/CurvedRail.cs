@@ -23,8 +23,9 @@ public class CurvedRail : Rail
     public override Vector3 GetPointAtDistance(float distance, Vector3 basePoint)
     {
         var center = GetCenter();
-        var start = GameUtility.V3Equal(point1, basePoint) ? point1 : point2;
-        var end = GameUtility.V3Equal(point1, basePoint) ? point2 : point1;
+        bool fromPoint1 = GameUtility.V3Equal(point1, basePoint);
+        var start = fromPoint1 ? point1 : point2;
+        var end = fromPoint1 ? point2 : point1;
 
         float startAngle = GameUtility.GetAngleBetweenPoints(center, start);
         float sweep = GameUtility.GetAngleBetweenPoints(center, end) - startAngle;

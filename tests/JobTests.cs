@@ -10,13 +10,6 @@ using Xunit;
 /// </summary>
 public class JobTests
 {
-    static GameState State { get { return GameManager.GetState(); } }
-
-    static bool Drawn(string kind, string text, bool enabled = true)
-    {
-        return GUI.lastDrawn.Any(control => control.kind == kind && (control.text == text || control.style == text) && control.enabled == enabled);
-    }
-
     [Fact]
     public void StartShowsTheIntroWithItsScriptedTrainsAndPlayLeadsToTheGameTypes()
     {
@@ -31,10 +24,10 @@ public class JobTests
             Assert.NotEqual(switchRail, GameUtility.GetRailSegmentById(86).GetActiveRailIndex());
             Assert.False(loco.backConnection.IsConnected());
             Assert.NotEqual(0f, wheel.localEulerAngles.z);
-            Assert.Equal(GameMode.Intro, State.CurrentGameMode);
+            Assert.Equal(GameMode.Intro, Play.State.CurrentGameMode);
 
             play.Run("press Play");
-            Assert.Equal(GameMode.SelectGameTypeMode, State.CurrentGameMode);
+            Assert.Equal(GameMode.SelectGameTypeMode, Play.State.CurrentGameMode);
         }
     }
 
@@ -52,7 +45,7 @@ public class JobTests
             Assert.Equal(1f, AudioListener.volume);
             Assert.False(AudioListener.pause);
             play.Restart();
-            Assert.True(State.IsSoundEnabled());
+            Assert.True(Play.State.IsSoundEnabled());
         }
     }
 
@@ -82,7 +75,7 @@ public class JobTests
         using (var play = new Play())
         {
             play.Run("press Play");
-            Assert.True(Drawn("Label", "0/84"));
+            Assert.True(Play.Drawn("0/84", "Label"));
             Assert.Equal(2, GUI.lastDrawn.Count(control => control.style == "lockedLevelButtonStyle" && !control.enabled));
 
             PlayerPrefs.SetInt("LVL_COMPLETED_20", 1);
@@ -90,19 +83,19 @@ public class JobTests
             PlayerPrefs.SetFloat("TIMESAVER_RECORD_Medium", 42.5f);
             play.Restart();
             play.Run("press Play", "press nextLevelButtonStyle 2");
-            Assert.True(Drawn("Label", "Record: 42.50"));
+            Assert.True(Play.Drawn("Record: 42.50", "Label"));
             play.Restart();
             play.Run("press Play");
-            Assert.True(Drawn("Label", "normal"));
+            Assert.True(Play.Drawn("normal", "Label"));
 
             play.Run("press Play 3");
-            Assert.Equal("timesaver", State.currentLevel.name);
-            Assert.Equal(LevelComplexity.Medium, State.currentLevel.levelComplexity);
+            Assert.Equal("timesaver", Play.State.currentLevel.name);
+            Assert.Equal(LevelComplexity.Medium, Play.State.currentLevel.levelComplexity);
             play.Run("press pauseButtonStyle", "press toLevelsButtonStyle", "press Play 2");
-            Assert.Equal(Level.INGLENOOKSIDINGS_ID, State.currentLevel.id);
+            Assert.Equal(Level.INGLENOOKSIDINGS_ID, Play.State.currentLevel.id);
             // The screen's back button comes after Timesaver's complexity arrow, drawn in the same style.
             play.Run("press closeButtonStyle", "press pauseButtonStyle", "press toLevelsButtonStyle", "press backButtonStyle 2");
-            Assert.Equal(GameMode.Intro, State.CurrentGameMode);
+            Assert.Equal(GameMode.Intro, Play.State.CurrentGameMode);
         }
     }
 
@@ -119,12 +112,12 @@ public class JobTests
             play.Run("press 1", "press closeButtonStyle");
             play.Drive(true, 150);
             play.Run("press toLevelsButtonStyle");
-            Assert.True(Drawn("Button", "2"));
-            Assert.True(Drawn("Texture", "threeStarTexture"));
+            Assert.True(Play.Drawn("2", "Button"));
+            Assert.True(Play.Drawn("threeStarTexture", "Texture"));
             play.Run("press 2");
-            Assert.Equal(2, State.currentLevel.id);
+            Assert.Equal(2, Play.State.currentLevel.id);
             play.Run("press closeButtonStyle", "press pauseButtonStyle", "press toLevelsButtonStyle", "press backButtonStyle");
-            Assert.Equal(GameMode.Intro, State.CurrentGameMode);
+            Assert.Equal(GameMode.Intro, Play.State.CurrentGameMode);
         }
     }
 
@@ -134,9 +127,9 @@ public class JobTests
         using (var play = new Play())
         {
             play.Run("press Play", "press Play", "press 1");
-            Assert.Equal(GameMenu.TutorialDialog, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.TutorialDialog, Play.State.CurrentGameMenu);
             play.Run("press closeButtonStyle");
-            var loco = State.currentControlledCar;
+            var loco = Play.State.currentControlledCar;
             var start = loco.transform.position.x;
             play.Drive(true, 30);
             var stopped = loco.transform.position.x;
@@ -145,9 +138,9 @@ public class JobTests
             Assert.Equal(stopped, loco.transform.position.x);
             play.Drive(false, 10);
             Assert.True(loco.transform.position.x < stopped);
-            Assert.Equal(2, State.completedSteps);
+            Assert.Equal(2, Play.State.completedSteps);
             play.Drive(true, 200);
-            Assert.Equal(GameMenu.LevelCompletedDialog, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.LevelCompletedDialog, Play.State.CurrentGameMenu);
         }
     }
 
@@ -158,13 +151,13 @@ public class JobTests
         {
             play.Open(1);
             play.Drive(true, 150);
-            Assert.True(Drawn("Texture", "threeStarTextureCompleted"));
-            Assert.True(Drawn("Label", "Moves: 1"));
+            Assert.True(Play.Drawn("threeStarTextureCompleted", "Texture"));
+            Assert.True(Play.Drawn("Moves: 1", "Label"));
             Assert.True(LevelManager.IsLevelCompleted(1));
             Assert.Equal(3, LevelManager.GetLevelStars(1));
             play.Run("press nextLevelButtonStyle");
-            Assert.Equal(2, State.currentLevel.id);
-            Assert.Equal(GameMode.PlayMode, State.CurrentGameMode);
+            Assert.Equal(2, Play.State.currentLevel.id);
+            Assert.Equal(GameMode.PlayMode, Play.State.CurrentGameMode);
         }
     }
 
@@ -178,7 +171,7 @@ public class JobTests
             string output = play.Run("frames 1");
             Assert.Contains("Social: score", output);
             Assert.Contains("reported to leaderboard_inglenook_easy", output);
-            Assert.True(Drawn("Label", "New record!"));
+            Assert.True(Play.Drawn("New record!", "Label"));
             Assert.Contains(GUI.lastDrawn, control => control.text.StartsWith("Your Time: 1."));
             Assert.True(LevelManager.GetInglenooksBestTime(LevelComplexity.Easy) < 2);
         }
@@ -196,7 +189,7 @@ public class JobTests
             Assert.DoesNotContain("Ads: interstitial", play.Run("frames 1", "press nextLevelButtonStyle"));
             GameManager.GetInstance().CompleteCurrentLevel();
             Assert.Contains("Ads: interstitial", play.Run("frames 1", "press nextLevelButtonStyle"));
-            Assert.Equal(5, State.currentLevel.id);
+            Assert.Equal(5, Play.State.currentLevel.id);
         }
     }
 
@@ -208,15 +201,15 @@ public class JobTests
             play.Open(1);
             play.Drive(true, 20);
             play.Run("press pauseButtonStyle");
-            Assert.Equal(GameMenu.PauseDialog, State.CurrentGameMenu);
-            Assert.True(Drawn("Label", "Level 1"));
+            Assert.Equal(GameMenu.PauseDialog, Play.State.CurrentGameMenu);
+            Assert.True(Play.Drawn("Level 1", "Label"));
             play.Run("press backButtonStyle");
-            Assert.Equal(GameMenu.Root, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.Root, Play.State.CurrentGameMenu);
             play.Run("press pauseButtonStyle", "press retryLevelButtonStyle");
-            Assert.Equal(0, State.completedSteps);
-            Assert.Equal(GameMenu.Root, State.CurrentGameMenu);
+            Assert.Equal(0, Play.State.completedSteps);
+            Assert.Equal(GameMenu.Root, Play.State.CurrentGameMenu);
             play.Run("press pauseButtonStyle", "press toLevelsButtonStyle");
-            Assert.Equal(GameMode.LevelSelector, State.CurrentGameMode);
+            Assert.Equal(GameMode.LevelSelector, Play.State.CurrentGameMode);
         }
     }
 
@@ -226,20 +219,20 @@ public class JobTests
         using (var play = new Play(debug: true))
         {
             play.Run("press Play", "press Play 2");
-            Assert.Equal(GameMenu.TutorialDialog, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.TutorialDialog, Play.State.CurrentGameMenu);
             var wagons = LevelManager.GetCars().Where(car => car.GetCarType() != CarType.Loco).Select(car => car.GetCarType()).ToList();
             Assert.Equal(8, wagons.Distinct().Count());
             Assert.Equal(3, LevelManager.GetTargets().Count);
             Assert.Contains(LevelManager.GetTargets()[0].GetCarType(), wagons.Skip(4));
             play.Run("press closeButtonStyle", "frames 30");
-            Assert.True(Drawn("Label", "0.00"));
+            Assert.True(Play.Drawn("0.00", "Label"));
             play.Run("hold throttle", "frames 29");
             float timer = float.Parse(GUI.lastDrawn.Single(control => control.style == "movesLabelStyle").text, CultureInfo.InvariantCulture);
             Assert.InRange(timer, 0.9f, 1f);
 
             play.Restart();
             play.Run("press Play", "press Play 2");
-            Assert.Equal(GameMenu.Root, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.Root, Play.State.CurrentGameMenu);
         }
     }
 
@@ -269,7 +262,7 @@ public class JobTests
         using (var play = new Play(debug: true))
         {
             play.Run("press le");
-            Assert.Equal(GameMode.EditorMode, State.CurrentGameMode);
+            Assert.Equal(GameMode.EditorMode, Play.State.CurrentGameMode);
             Assert.True(GameManager.GetInstance().gameGrid.GetComponent<GridFramework.Renderers.GridRenderer>().enabled);
             int toolbar = CanvasButtons();
             foreach (var menu in new[] { "SG 5", "CR 10", "TR 10", "FL 17", "ENV 22" })
@@ -292,20 +285,20 @@ public class JobTests
             play.Run("type 3 2", "press OK", "press SV", "type board", "press OK");
             Assert.True(File.Exists(Path.Combine(play.DataDir, "userLevels", "board")));
             play.Run("press PL");
-            Assert.Equal(GameMode.PlayWhileEditingMode, State.CurrentGameMode);
-            Assert.Equal(7, State.currentLevel.twoStarsSteps);
+            Assert.Equal(GameMode.PlayWhileEditingMode, Play.State.CurrentGameMode);
+            Assert.Equal(7, Play.State.currentLevel.twoStarsSteps);
             play.Run("tap " + locoId);
             play.Drive(true, 60);
-            Assert.Equal(GameMenu.LevelCompletedDialog, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.LevelCompletedDialog, Play.State.CurrentGameMenu);
             play.Run("press OK");
-            Assert.Equal(GameMode.EditorMode, State.CurrentGameMode);
+            Assert.Equal(GameMode.EditorMode, Play.State.CurrentGameMode);
             Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<RailSegmentBehaviour>().Length);
             play.Restart();
             play.Run("press le", "press LD", "press board");
-            Assert.Equal("board", State.currentLevel.name);
+            Assert.Equal("board", Play.State.currentLevel.name);
             Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<RailSegmentBehaviour>().Length);
             play.Run("press backButtonStyle");
-            Assert.Equal(GameMode.Intro, State.CurrentGameMode);
+            Assert.Equal(GameMode.Intro, Play.State.CurrentGameMode);
         }
     }
 
@@ -319,13 +312,13 @@ public class JobTests
     {
         using (var play = new Play())
         {
-            Assert.Equal(GameMenu.Root, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.Root, Play.State.CurrentGameMenu);
             PlayerPrefs.SetString(GameGUI.MARKET_RATE_DIALOG_TIME_KEY, DateTime.Now.AddDays(-GameConstants.MARKET_DIALOG_FREQUENCY_DAYS).ToString());
             play.Restart();
-            Assert.Equal(GameMenu.MarketDialog, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.MarketDialog, Play.State.CurrentGameMenu);
             Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=" + GameConstants.ANDROID_PACKAGE_ID, play.Run("press Rate"));
             play.Restart();
-            Assert.Equal(GameMenu.Root, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.Root, Play.State.CurrentGameMenu);
         }
     }
 
@@ -335,12 +328,12 @@ public class JobTests
         using (var play = new Play(android: true))
         {
             play.Run("press Play", "press backButtonStyle");
-            Assert.Equal(GameMode.Intro, State.CurrentGameMode);
+            Assert.Equal(GameMode.Intro, Play.State.CurrentGameMode);
             play.Run("press Play", "press Play", "key Escape");
-            Assert.Equal(GameMode.Intro, State.CurrentGameMode);
+            Assert.Equal(GameMode.Intro, Play.State.CurrentGameMode);
             play.Open(1);
             play.Run("key Escape");
-            Assert.Equal(GameMenu.PauseDialog, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.PauseDialog, Play.State.CurrentGameMenu);
             Assert.False(play.Host.QuitRequested);
             play.Run("press backButtonStyle", "press pauseButtonStyle", "press toLevelsButtonStyle", "key Escape", "key Escape");
             Assert.True(play.Host.QuitRequested);
@@ -373,11 +366,11 @@ public class JobTests
             {
                 Environment.SetEnvironmentVariable("LANG", "ru_RU.UTF-8");
                 play.Run("frames 1");
-                Assert.True(Drawn("Button", "Играть"));
+                Assert.True(Play.Drawn("Играть", "Button"));
                 Assert.Equal("Inglenook Sidings", Strings.Get(Strings.InglenookSidings));
                 Environment.SetEnvironmentVariable("LANG", "de_DE.UTF-8");
                 play.Run("frames 1");
-                Assert.True(Drawn("Button", "Play"));
+                Assert.True(Play.Drawn("Play", "Button"));
             }
         }
         finally
@@ -395,7 +388,7 @@ public class JobTests
         using (var play = new Play(debug: true))
         {
             play.Open(1);
-            var loco = State.currentControlledCar;
+            var loco = Play.State.currentControlledCar;
             var rail = GameUtility.GetRailSegmentById(loco.GetCenterPoint().segment.GetId()).GetActiveRail();
             Assert.Equal(rail.point1, rail.debugObject1.transform.position);
             var marker = Player.Objects().Where(o => o.name == "Sphere").Select(o => o.transform)

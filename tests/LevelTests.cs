@@ -35,10 +35,6 @@ public class LevelTests
             using (var play = new Play(debug: true))
             {
                 play.Open(level);
-                if (!File.Exists(solution))
-                {
-                    return true;
-                }
                 string output = string.Concat(File.ReadAllLines(solution).Select(play.Step));
                 var state = GameManager.GetState();
                 return output.Contains("Exception") || state.CurrentGameMenu != GameMenu.LevelCompletedDialog || state.currentLevel.GetStarsCount(state.completedSteps) != 3;

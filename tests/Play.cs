@@ -16,6 +16,16 @@ public class Play : IDisposable
     readonly bool _debug;
     readonly bool _android;
 
+    public static GameState State { get { return GameManager.GetState(); } }
+
+    /// <summary>
+    /// Whether the last frame drew an enabled control with that text or style, of that kind if given.
+    /// </summary>
+    public static bool Drawn(string text, string kind = null)
+    {
+        return UnityEngine.GUI.lastDrawn.Any(control => (kind == null || control.kind == kind) && (control.text == text || control.style == text) && control.enabled);
+    }
+
     public Play(bool debug = false, bool android = false)
     {
         _debug = debug;

@@ -10,13 +10,6 @@ using Xunit;
 /// </summary>
 public class RuleTests
 {
-    static GameState State { get { return GameManager.GetState(); } }
-
-    static bool Drawn(string style, bool enabled = true)
-    {
-        return GUI.lastDrawn.Any(control => (control.text == style || control.style == style) && control.enabled == enabled);
-    }
-
     [Fact]
     public void StarsComeFromTheMovesAndTheBestAreKept()
     {
@@ -32,7 +25,7 @@ public class RuleTests
             play.Drive(true, 20);
             play.Drive(false, 5);
             play.Drive(true, 150);
-            Assert.True(Drawn("oneStarTextureCompleted"));
+            Assert.True(Play.Drawn("oneStarTextureCompleted"));
             Assert.Equal(3, LevelManager.GetLevelStars(1));
             Assert.Equal(3, LevelManager.GetTotalStarsCount());
         }
@@ -48,12 +41,12 @@ public class RuleTests
             play.Restart();
             play.Run("press Play");
             Assert.Single(GUI.lastDrawn, control => control.style == "lockedLevelButtonStyle");
-            Assert.True(Drawn("Inglenook Sidings"));
-            Assert.False(Drawn("Timesaver"));
+            Assert.True(Play.Drawn("Inglenook Sidings"));
+            Assert.False(Play.Drawn("Timesaver"));
             play.Run("press Play");
-            Assert.True(Drawn("6"));
-            Assert.False(Drawn("2"));
-            Assert.False(Drawn("7"));
+            Assert.True(Play.Drawn("6"));
+            Assert.False(Play.Drawn("2"));
+            Assert.False(Play.Drawn("7"));
         }
     }
 
@@ -84,11 +77,11 @@ public class RuleTests
         using (var play = new Play(debug: true))
         {
             play.Run("press Play", "press nextLevelButtonStyle", "press nextLevelButtonStyle");
-            Assert.True(Drawn("hard"));
+            Assert.True(Play.Drawn("hard"));
             // Inglenook stops at hard: only Timesaver's arrow is left.
             Assert.Single(GUI.lastDrawn, control => control.style == "nextLevelButtonStyle");
             play.Run("press backButtonStyle");
-            Assert.True(Drawn("normal"));
+            Assert.True(Play.Drawn("normal"));
             Assert.Equal("Medium", PlayerPrefs.GetString(GameGUI.CHOOSED_COMPLEXITY_KEY_INGLENOOKS));
         }
     }
@@ -98,14 +91,14 @@ public class RuleTests
     {
         using (var play = new Play(debug: true))
         {
-            State.currentGameType = GameType.InglenookSidings;
+            Play.State.currentGameType = GameType.InglenookSidings;
             foreach (var complexity in new[] { LevelComplexity.Easy, LevelComplexity.Medium, LevelComplexity.Hard })
             {
                 LevelManager.LoadLevel("inglenookSidings", LoadLevelType.Resource, complexity);
                 Assert.Equal(complexity.GetInglenooksTargetsCount(), LevelManager.GetTargets().Count);
                 Assert.Equal(new[] { 3, 4, 5 }[(int)complexity], LevelManager.GetTargets().Count);
             }
-            State.currentGameType = GameType.Timesaver;
+            Play.State.currentGameType = GameType.Timesaver;
             foreach (var complexity in new[] { LevelComplexity.Easy, LevelComplexity.Medium, LevelComplexity.Hard, LevelComplexity.VeryHard })
             {
                 LevelManager.LoadLevel("timesaver", LoadLevelType.Resource, complexity);
@@ -132,11 +125,11 @@ public class RuleTests
             play.Open(3);
             var target = LevelManager.GetTargets().Single();
             StandAt(GameUtility.GetCarById(20), target, 0);
-            Assert.Equal(GameMenu.Root, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.Root, Play.State.CurrentGameMenu);
             StandAt(GameUtility.GetCarById(22), target, 0.6f);
-            Assert.Equal(GameMenu.Root, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.Root, Play.State.CurrentGameMenu);
             StandAt(GameUtility.GetCarById(22), target, 0.4f);
-            Assert.Equal(GameMenu.LevelCompletedDialog, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.LevelCompletedDialog, Play.State.CurrentGameMenu);
         }
         using (var play = new Play(debug: true))
         {
@@ -147,7 +140,7 @@ public class RuleTests
             {
                 StandAt(GameUtility.GetCarByType(target.GetCarType()), target, 0);
             }
-            Assert.Equal(GameMenu.LevelCompletedDialog, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.LevelCompletedDialog, Play.State.CurrentGameMenu);
         }
     }
 
@@ -177,13 +170,13 @@ public class RuleTests
         using (var play = new Play(debug: true))
         {
             play.Open(2);
-            var loco = State.currentControlledCar;
+            var loco = Play.State.currentControlledCar;
             play.Run("hold throttle", "frames 1", "move 0 60", "move 0 60", "frames 150");
             var end = loco.transform.position;
             play.Run("frames 30");
             Assert.Equal(end, loco.transform.position);
             Assert.Equal(0f, GameManager.GetThrottle().transform.localEulerAngles.x);
-            Assert.Equal(GameMenu.Root, State.CurrentGameMenu);
+            Assert.Equal(GameMenu.Root, Play.State.CurrentGameMenu);
         }
     }
 
@@ -223,9 +216,9 @@ public class RuleTests
             play.Open(11);
             var first = GameUtility.GetCarById(20);
             var second = GameUtility.GetCarById(21);
-            Assert.Equal(first, State.currentControlledCar);
+            Assert.Equal(first, Play.State.currentControlledCar);
             play.Run("tap 21");
-            Assert.Equal(second, State.currentControlledCar);
+            Assert.Equal(second, Play.State.currentControlledCar);
             Assert.True(second.transform.Find("Smoke").GetComponent<ParticleSystem>().enableEmission);
             Assert.False(first.transform.Find("Smoke").GetComponent<ParticleSystem>().enableEmission);
             Assert.True(second.hornAudio.isPlaying);
@@ -294,8 +287,8 @@ public class RuleTests
             Assert.Equal(3, saved.Count(line => line.EndsWith("True")));
             play.Run("press SV", "type copy", "press OK", "press LD", "press level1", "press LD", "press copy");
             Assert.Equal(saved, Board());
-            Assert.Equal(9, State.currentLevel.twoStarsSteps);
-            Assert.Equal(4, State.currentLevel.threeStarsSteps);
+            Assert.Equal(9, Play.State.currentLevel.twoStarsSteps);
+            Assert.Equal(4, Play.State.currentLevel.threeStarsSteps);
         }
     }
 
@@ -322,9 +315,9 @@ public class RuleTests
             Assert.Equal(1, GameUtility.GetRailSegmentById(81).GetActiveRailIndex());
             Assert.False(loco.frontConnection.IsConnected());
             play.Run("frames 25");
-            Assert.True(State.isExecutingInstructions);
+            Assert.True(Play.State.isExecutingInstructions);
             play.Run("frames 10");
-            Assert.False(State.isExecutingInstructions);
+            Assert.False(Play.State.isExecutingInstructions);
         }
     }
 }

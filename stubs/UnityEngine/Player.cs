@@ -65,7 +65,7 @@ namespace UnityEngine
         /// </summary>
         internal static IEnumerable<Component> Find(Type type)
         {
-            return Objects().SelectMany(gameObject => gameObject.components)
+            return Components()
                 .Where(component => type.IsInstanceOfType(component))
                 .OrderByDescending(component => component.order)
                 .ToList();
@@ -76,9 +76,14 @@ namespace UnityEngine
             pendingDestroy.Add(obj);
         }
 
+        static IEnumerable<Component> Components()
+        {
+            return Objects().SelectMany(gameObject => gameObject.components);
+        }
+
         static List<MonoBehaviour> Behaviours()
         {
-            return Objects().SelectMany(gameObject => gameObject.components).OfType<MonoBehaviour>()
+            return Components().OfType<MonoBehaviour>()
                 .OrderBy(behaviour => behaviour.order).ToList();
         }
 
