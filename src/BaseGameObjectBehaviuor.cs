@@ -94,9 +94,9 @@ public abstract class BaseGameObjectBehaviuor : MonoBehaviour
         var objects = FindObjectsOfType( typeof(BaseGameObjectBehaviuor) );
 		foreach( BaseGameObjectBehaviuor b in objects)
         {
-			if( b.GetId() > result)
+			if( b._id > result)
             {
-				result = b.GetId();
+				result = b._id;
 			}
 		}
         _nextId = result;

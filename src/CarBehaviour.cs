@@ -56,7 +56,7 @@ public class CarBehaviour : BaseGameObjectBehaviuor
         {
             if (moveAudio != null)
             {
-                if (!moveAudio.isPlaying)
+                if (!moveAudio.isPlaying || _isAudiFadeOut)
                 {
                     if (_type == CarType.Loco || _type == CarType.Loco2)
                     {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.IO;
 using System.Xml;
@@ -218,7 +219,10 @@ public class LevelManager : MonoBehaviour
         GameManager.GetState().completedSteps = 0;
         GameManager.GetState().startLevelTime = 0;
         GameManager.GetState().currentLevel.levelComplexity = levelComplexity;
-        LoadLevel(levelReader);
+        using (levelReader)
+        {
+            LoadLevel(levelReader);
+        }
 		foreach (var item in UnityEngine.Object.FindObjectsOfType<StaticGameObjectBahaviour>()) {
 			item.IsLocked = true;
 		}
@@ -413,9 +417,9 @@ public class LevelManager : MonoBehaviour
 
 	private static void WriteStandartAttributes(XmlTextWriter writer, GameObject gameObject){
 		writer.WriteAttributeString("id", gameObject.GetComponent<BaseGameObjectBehaviuor>().GetId().ToString());
-		writer.WriteAttributeString("x", gameObject.transform.position.x.ToString());
-		writer.WriteAttributeString("z", gameObject.transform.position.z.ToString());
-		writer.WriteAttributeString("rotation", gameObject.transform.localRotation.eulerAngles.y.ToString());
+		writer.WriteAttributeString("x", gameObject.transform.position.x.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("z", gameObject.transform.position.z.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("rotation", gameObject.transform.localRotation.eulerAngles.y.ToString(CultureInfo.InvariantCulture));
 	}
 
 	private static void InitGameObject(GameObject gameObject){
@@ -428,11 +432,11 @@ public class LevelManager : MonoBehaviour
 		int id = int.Parse(reader.Value);
 		gameObject.GetComponent<BaseGameObjectBehaviuor>().SetId(id);
 		reader.MoveToAttribute("x");
-		float x = float.Parse(reader.Value);
+		float x = float.Parse(reader.Value, CultureInfo.InvariantCulture);
 		reader.MoveToAttribute("z");
-		float z = float.Parse(reader.Value);
+		float z = float.Parse(reader.Value, CultureInfo.InvariantCulture);
 		reader.MoveToAttribute("rotation");
-		float rotation = float.Parse(reader.Value);
+		float rotation = float.Parse(reader.Value, CultureInfo.InvariantCulture);
 		gameObject.GetComponent<BaseGameObjectBehaviuor>().Rotate(rotation);
 		gameObject.transform.position = new Vector3(x, 0, z);
 	}
@@ -503,7 +507,7 @@ public class LevelManager : MonoBehaviour
 		// Base point 1 or 2 is always resolved against the segment's active rail. This is why
 		// segments are read, and their active rail set, before any car.
 		writer.WriteAttributeString ("basePoint", point.basePoint == point.segment.GetActiveRail ().point1 ? "1" : "2");
-		writer.WriteAttributeString ("distance", point.distance.ToString ());
+		writer.WriteAttributeString ("distance", point.distance.ToString (CultureInfo.InvariantCulture));
 	}
 
 	private static void ReadCar(XmlTextReader reader, bool isTarget){
@@ -583,7 +587,7 @@ public class LevelManager : MonoBehaviour
 		reader.MoveToAttribute ("basePoint");
 		int basePoint = int.Parse (reader.Value);
 		reader.MoveToAttribute ("distance");
-		float distance = float.Parse (reader.Value);
+		float distance = float.Parse (reader.Value, CultureInfo.InvariantCulture);
 
 		CarPointState point = new CarPointState ();
 		point.segment = GameUtility.GetRailSegmentById (segmentId);
@@ -644,11 +648,11 @@ public class LevelManager : MonoBehaviour
 
 			reader.MoveToAttribute("id");
 			reader.MoveToAttribute("x");
-			float x = float.Parse(reader.Value);
+			float x = float.Parse(reader.Value, CultureInfo.InvariantCulture);
 			reader.MoveToAttribute("z");
-			float z = float.Parse(reader.Value);
+			float z = float.Parse(reader.Value, CultureInfo.InvariantCulture);
 			reader.MoveToAttribute("rotation");
-			float r = float.Parse(reader.Value);
+			float r = float.Parse(reader.Value, CultureInfo.InvariantCulture);
 			Vector3 pos = new Vector3 (x, 0, z);
 			Terrain terrain = GameManager.GetInstance().terrain;
 			// The world position is converted to the terrain's normalized 0..1 space, assuming the

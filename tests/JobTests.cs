@@ -13,8 +13,12 @@ public class JobTests
     [Fact]
     public void StartShowsTheIntroWithItsScriptedTrainsAndPlayLeadsToTheGameTypes()
     {
+        // The id counter starts from nothing, as in a new process.
+        typeof(BaseGameObjectBehaviuor).GetField("_nextId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
         using (var play = new Play())
         {
+            var ids = UnityEngine.Object.FindObjectsOfType<BaseGameObjectBehaviuor>().Select(item => item.GetId()).ToList();
+            Assert.Equal(ids.Count, ids.Distinct().Count());
             var loco = GameUtility.GetCarById(98);
             var start = loco.transform.position;
             var wheel = UnityEngine.Object.FindObjectOfType<Muehlenrad>().transform;

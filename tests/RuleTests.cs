@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -281,6 +282,11 @@ public class RuleTests
         {
             play.Run("press le", "press LD", "press Load resource levels");
             play.Run("press LD", "press intro");
+            // On a machine that writes decimal commas, level files are read and written the same.
+            var bundled = Board();
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            play.Run("press LD", "press intro");
+            Assert.Equal(bundled, Board());
             play.Run("tap 86", "press SW", "press ST", "type 9", "type 4 2", "press OK");
             var saved = Board();
             Assert.Contains("  tile 86 InnerSwitch rail 1 at (-4.00, 0.00) rotation 0", saved);
