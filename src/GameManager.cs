@@ -158,17 +158,17 @@ public class GameManager : MonoBehaviour
             float windowaspect = (float)Screen.width / (float)Screen.height;
 
             float scaleheight = targetAspect - windowaspect;
-            float a2 = 0f;
+            float cameraOffset = 0f;
             if (scaleheight > 0)
             {
-                a2 = scaleheight * 10f;
+                cameraOffset = scaleheight * 10f;
             }
             else
             {
-                a2 = scaleheight * 5f;
+                cameraOffset = scaleheight * 5f;
             }
 
-            Camera.main.transform.position = new Vector3(0f, 25f + a2, -25f - a2);
+            Camera.main.transform.position = new Vector3(0f, 25f + cameraOffset, -25f - cameraOffset);
         }
         else
         {
