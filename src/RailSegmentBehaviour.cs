@@ -73,7 +73,7 @@ public class RailSegmentBehaviour : SingleCellObjectBehaviour
             CreateCurvedRail();
             // 60*2*PI/360 = PI/3, which is 60 degrees. This undoes the curve's -60 degree turn of
             // its second end, so both routes share that end and part at the first.
-            RotateRail(_rails[1], (float)(60 * 2 * Mathf.PI / 360)); // tweak
+            RotateRail(_rails[1], 60 * 2 * Mathf.PI / 360); // tweak
         }
         else if (type == RailSegmenType.ThreeSwitches)
         {
@@ -83,8 +83,8 @@ public class RailSegmentBehaviour : SingleCellObjectBehaviour
 
             // 2*PI/3 and -2*PI/3 are 120 degrees each way, which spaces the three curves evenly
             // around the tile.
-            RotateRail(_rails[1], (float)(60 * 2 * 2 * Mathf.PI / 360)); // tweak
-            RotateRail(_rails[2], (float)(-60 * 2 * 2 * Mathf.PI / 360));
+            RotateRail(_rails[1], 60 * 2 * 2 * Mathf.PI / 360); // tweak
+            RotateRail(_rails[2], -60 * 2 * 2 * Mathf.PI / 360);
         }
         UpdateArrowsRotation();
     }
@@ -96,12 +96,12 @@ public class RailSegmentBehaviour : SingleCellObjectBehaviour
     {
         base.RotateCW();
         // One hex step is PI/3. Rail points turn about the tile centre together with the tile.
-        RotateSegment((float)(-60 * 2 * Mathf.PI / 360));
+        RotateSegment(-60 * 2 * Mathf.PI / 360);
     }
     public override void RotateCCW()
     {
         base.RotateCCW();
-        RotateSegment((float)(60 * 2 * Mathf.PI / 360));
+        RotateSegment(60 * 2 * Mathf.PI / 360);
     }
     public override void Rotate(float angle)
     {
@@ -267,7 +267,7 @@ public class RailSegmentBehaviour : SingleCellObjectBehaviour
         var rail = new CurvedRail(new Vector3(transform.position.x - GameConstants.HEX_CELL_SMALL_RADIUS, 0.1f, transform.position.z), new Vector3(transform.position.x + GameConstants.HEX_CELL_SMALL_RADIUS, 0.1f, transform.position.z), this);
         // The second end is turned 60 degrees about the centre, so the curve links two hex edges
         // 120 degrees apart.
-        rail.point2 = GameUtility.RotatePoint(transform.position, rail.point2, (float)(-60 * 2 * Mathf.PI / 360));
+        rail.point2 = GameUtility.RotatePoint(transform.position, rail.point2, -60 * 2 * Mathf.PI / 360);
         if (GameManager.IsDebug())
         {
             rail.UpdateDebugPrimitives();
