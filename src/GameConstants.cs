@@ -11,7 +11,7 @@ public class GameConstants
     public static Vector3 gridTopLeft = new Vector3(-11, 0, 7);
     public static Vector3 gridBottomRight = new Vector3(10, 0, -5);
 
-    // Levels on a level selector page.
+    // Levels in the campaign.
     public const int TOTAL_LEVEL_COUNT = 28;
 
     public const string LEADERBOARD_INGLENOOK_EASY = "leaderboard_inglenook_easy";

@@ -490,7 +490,7 @@ public class GameGUI : MonoBehaviour {
 
 		// TIMESAVER START
 		GUI.Box (new Rect(paddings * 3 + buttonWidth * 2, paddings, buttonWidth, buttonHeight), "", tutorialBackgroundStyle);
-		if (LevelManager.IsLevelCompleted (28) || BuildConfig.IsDebug ()) {
+		if (LevelManager.IsLevelCompleted (GameConstants.TOTAL_LEVEL_COUNT) || BuildConfig.IsDebug ()) {
 			GUI.Label (new Rect (paddings * 4 + buttonWidth * 2, paddings * (float)1.5, paddingText, heightText), Strings.Get (Strings.Timesaver), centeredLabelStyle);
 			GUI.Label (new Rect (paddings * 4 + buttonWidth * 2 + paddings / 2, paddings * 4, paddingText - paddings, heightText), Strings.Get (Strings.ClassicPuzzleDescription), centeredDescriptionLabelStyle);
 
