@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test for each job the game offers (../shared/JOBS.md), played through the start's commands.
+/// One test for each thing the game offers, played through the start's commands.
 /// </summary>
 public class JobTests
 {

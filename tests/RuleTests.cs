@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules that the jobs rest on: stars, unlocking, best times, complexity, targets, switches,
+/// The rules that the game rests on: stars, unlocking, best times, complexity, targets, switches,
 /// couplings, level files and the intro's scripts.
 /// </summary>
 public class RuleTests
