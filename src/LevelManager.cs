@@ -197,7 +197,7 @@ public class LevelManager : MonoBehaviour
 		statics.AddComponent<CombineChildren> ();
 		GameManager.GetInstance ().parentStaticObject = statics;
 		XmlTextReader levelReader;
-        if (loadLevelType == LoadLevelType.Standart)
+        if (loadLevelType == LoadLevelType.Resource)
         {
             TextAsset textAsset = Resources.Load<TextAsset>("Levels/" + levelName);
 			Debug.Log("TextAsset: " + textAsset.name);
@@ -269,7 +269,7 @@ public class LevelManager : MonoBehaviour
 			}
 			return;
         }
-		if (loadLevelType == LoadLevelType.Standart){ 
+		if (loadLevelType == LoadLevelType.Resource){ 
 	        // Standard level names are expected to be "level" followed by a number. For example,
 	        // "level12" gives id 12. Any other name makes Parse throw.
 	        int id = Int32.Parse(levelName.Replace("level", ""));		
